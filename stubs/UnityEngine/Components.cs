@@ -18,7 +18,7 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => ints[name] = value;
         public int GetInteger(string name) => ints.TryGetValue(name, out int v) ? v : 0;
         public void Play(string stateName) => state = stateName;
-        internal override string Describe() => string.Join(" ", ints.OrderBy(p => p.Key).Select(p => p.Key + "=" + p.Value)
+        public override string Describe() => string.Join(" ", ints.OrderBy(p => p.Key).Select(p => p.Key + "=" + p.Value)
             .Concat(bools.OrderBy(p => p.Key).Select(p => p.Key + "=" + p.Value)).Append(state == null ? null : "state=" + state).Where(s => s != null));
     }
 
@@ -32,7 +32,7 @@ namespace UnityEngine
         public void Stop() { playing = false; paused = false; }
         public void Pause() { if (playing) paused = true; }
         public void UnPause() => paused = false;
-        internal override string Describe() => $"clip={clip?.name} volume={volume:0.##} {(isPlaying ? "playing" : paused ? "paused" : "stopped")}{(enabled ? "" : " disabled")}";
+        public override string Describe() => $"clip={clip?.name} volume={volume:0.##} {(isPlaying ? "playing" : paused ? "paused" : "stopped")}{(enabled ? "" : " disabled")}";
     }
 
     public static class AudioListener
@@ -43,7 +43,7 @@ namespace UnityEngine
     public class SpriteRenderer : Behaviour
     {
         public Sprite sprite;
-        internal override string Describe() => $"sprite={sprite?.name}{(enabled ? "" : " hidden")}";
+        public override string Describe() => $"sprite={sprite?.name}{(enabled ? "" : " hidden")}";
     }
 
     public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
@@ -52,13 +52,13 @@ namespace UnityEngine
     {
         public Vector2 velocity;
         public RigidbodyConstraints2D constraints = RigidbodyConstraints2D.FreezeRotation;
-        internal override string Describe() => $"velocity={velocity} {constraints}";
+        public override string Describe() => $"velocity={velocity} {constraints}";
     }
 
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        internal override string Describe() => (isTrigger ? "trigger" : "solid") + (enabled ? "" : " off");
+        public override string Describe() => (isTrigger ? "trigger" : "solid") + (enabled ? "" : " off");
     }
     public class CircleCollider2D : Collider2D { }
     public class BoxCollider2D : Collider2D { }
@@ -99,7 +99,7 @@ namespace UnityEngine
         }
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
-        internal override string Describe() => $"{(playing ? "playing" : "stopped")} emission={emitting} startSize={size} startSpeed={speed} particles={particles}";
+        public override string Describe() => $"{(playing ? "playing" : "stopped")} emission={emitting} startSize={size} startSpeed={speed} particles={particles}";
 
         public struct MinMaxCurve
         {

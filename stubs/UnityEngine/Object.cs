@@ -114,7 +114,7 @@ namespace UnityEngine
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         // What `look` prints of this component; empty for none.
-        internal virtual string Describe() => "";
+        public virtual string Describe() => "";
     }
 
     public class Behaviour : Component
@@ -177,7 +177,7 @@ namespace UnityEngine
             get => parentT is null ? localRotation : parentT.rotation * localRotation;
             set => localRotation = parentT is null ? value : new Quaternion(-parentT.rotation.x, -parentT.rotation.y, -parentT.rotation.z, parentT.rotation.w) * value;
         }
-        internal override string Describe() => "position " + position + (localRotation.w != 1f ? " rotation " + localRotation : "");
+        public override string Describe() => "position " + position + (localRotation.w != 1f ? " rotation " + localRotation : "");
     }
 
     public class RectTransform : Transform

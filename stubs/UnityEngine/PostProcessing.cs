@@ -16,24 +16,24 @@ namespace UnityEngine.Rendering.PostProcessing
     public class PostProcessEffectSettings : Object
     {
         public BoolParameter enabled = new BoolParameter(true);
-        internal virtual string Describe() => GetType().Name + (enabled.value ? " on" : " off");
+        public virtual string Describe() => GetType().Name + (enabled.value ? " on" : " off");
     }
     public class DepthOfField : PostProcessEffectSettings { }
     public class ChromaticAberration : PostProcessEffectSettings
     {
         public FloatParameter intensity = new FloatParameter(0f);
-        internal override string Describe() => base.Describe() + $" intensity={intensity.value:0.###}";
+        public override string Describe() => base.Describe() + $" intensity={intensity.value:0.###}";
     }
     public class Vignette : PostProcessEffectSettings
     {
         public FloatParameter intensity = new FloatParameter(0f);
-        internal override string Describe() => base.Describe() + $" intensity={intensity.value:0.###}";
+        public override string Describe() => base.Describe() + $" intensity={intensity.value:0.###}";
     }
     public class Bloom : PostProcessEffectSettings
     {
         public FloatParameter intensity = new FloatParameter(0f);
         public FloatParameter threshold = new FloatParameter(1f);
-        internal override string Describe() => base.Describe() + $" intensity={intensity.value:0.###} threshold={threshold.value:0.###}";
+        public override string Describe() => base.Describe() + $" intensity={intensity.value:0.###} threshold={threshold.value:0.###}";
     }
 
     public class PostProcessProfile : Object
@@ -55,6 +55,6 @@ namespace UnityEngine.Rendering.PostProcessing
     public class PostProcessVolume : Behaviour
     {
         public PostProcessProfile profile = new PostProcessProfile();
-        internal override string Describe() => string.Join("; ", profile.settings.Select(s => s.Describe()));
+        public override string Describe() => string.Join("; ", profile.settings.Select(s => s.Describe()));
     }
 }

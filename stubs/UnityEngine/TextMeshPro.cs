@@ -61,6 +61,6 @@ namespace TMPro
             return sb.ToString();
         }
 
-        internal override string Describe() => $"text=\"{text}\" visible={maxVisibleCharacters}{(enabled ? "" : " off")}";
+        public override string Describe() => $"text=\"{text}\" visible={maxVisibleCharacters}{(enabled ? "" : " off")}";
     }
 }

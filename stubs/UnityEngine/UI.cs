@@ -83,19 +83,19 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        internal override string Describe() => $"text=\"{text}\" color={color}";
+        public override string Describe() => $"text=\"{text}\" color={color}";
     }
 
     public class Image : Graphic
     {
         public Sprite sprite;
-        internal override string Describe() => $"sprite={sprite?.name} color={color}{(enabled ? "" : " off")}";
+        public override string Describe() => $"sprite={sprite?.name} color={color}{(enabled ? "" : " off")}";
     }
 
     public class Slider : Behaviour
     {
         public float value;
-        internal override string Describe() => $"value={value:0.#}";
+        public override string Describe() => $"value={value:0.#}";
     }
 
     public class Selectable : Behaviour
@@ -107,7 +107,7 @@ namespace UnityEngine.UI
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-        internal override string Describe() => interactable ? "button" : "button not interactable";
+        public override string Describe() => interactable ? "button" : "button not interactable";
     }
 
     public class Toggle : Selectable
@@ -120,7 +120,7 @@ namespace UnityEngine.UI
             get => on;
             set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
         }
-        internal override string Describe() => "isOn=" + on;
+        public override string Describe() => "isOn=" + on;
     }
 
     public class Dropdown : Selectable
@@ -133,6 +133,6 @@ namespace UnityEngine.UI
             get => chosen;
             set { if (chosen == value) return; chosen = value; onValueChanged.Invoke(value); }
         }
-        internal override string Describe() => "value=" + chosen;
+        public override string Describe() => "value=" + chosen;
     }
 }
