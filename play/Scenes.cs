@@ -28,14 +28,14 @@ public static partial class Scenes
 
     // Prefabs are assets: kept under an inactive parent, never found, updated or awoken.
     public static GameObject Prefabs() => Make("Prefabs").Also(p => p.SetActive(false));
-    static GameObject Also(this GameObject g, Action<GameObject> act) { act(g); return g; }
+    public static T Also<T>(this T o, Action<T> act) { act(o); return o; }
 
     // The dialog box: root tagged Menu > Box > the text tagged Dialog (ScrollText) and its Carat.
     public static GameObject DialogBox(string name, GameObject parent, string text = "")
     {
         GameObject root = Make(name, "Menu", parent);
         GameObject box = Make("Box", null, root, typeof(Image));
-        Make("DialogText", "Dialog", box, typeof(TextMeshProUGUI), typeof(AudioSource), typeof(ScrollText)).Set<TextMeshProUGUI>(t => t.text = text);
+        Make("DialogText", "Dialog", box, typeof(TextMeshProUGUI), typeof(AudioSource), typeof(ScrollText)).Set<TextMeshProUGUI>(t => { t.text = text; t.maxVisibleCharacters = 0; });
         box.transform.GetChild(0).GetComponent<AudioSource>().clip = Clip("Blip");
         Make("Carat", "Carat", box, typeof(Animator), typeof(AudioSource));
         return root;

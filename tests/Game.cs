@@ -31,17 +31,29 @@ public class Game
 
     public static T Get<T>(string name) => Engine.All.First(g => g.name == name).GetComponent<T>();
 
-    public static ScrollText Box => GameObject.FindGameObjectWithTag("Dialog")?.GetComponent<ScrollText>();
+    // The newest dialog box's text.
+    public static ScrollText Box => GameObject.FindGameObjectsWithTag("Dialog").LastOrDefault()?.GetComponent<ScrollText>();
 
-    // Waits (at most 20 s) for the dialog box's text to be written out; returns it, or null where none came.
+    ScrollText read;
+
+    // Waits (at most 20 s) for a dialog box not read before to be written out; returns its text, or null where none came.
     public string Written()
     {
         for (int i = 0; i < 1200; i++)
         {
             ScrollText box = Box;
-            if (box != null && !box.IsWriting && box.GetComponent<TextMeshProUGUI>().text != "") return box.GetComponent<TextMeshProUGUI>().text;
+            if (box != null && box != read && !box.IsWriting && box.GetComponent<TextMeshProUGUI>().text != "")
+            {
+                read = box;
+                return box.GetComponent<TextMeshProUGUI>().text;
+            }
             Frames(1);
         }
         return null;
     }
+}
+
+public static class EngineQueries
+{
+    public static bool Any(this System.Collections.Generic.IEnumerable<GameObject> all, string name, System.Func<GameObject, bool> test) => all.Any(g => g.name == name && test(g));
 }
