@@ -29,7 +29,8 @@ public class Game
 
     public void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(Host.Step); }
 
-    public static T Get<T>(string name) => Engine.All.First(g => g.name == name).GetComponent<T>();
+    // The component of the object of that name, an active one before one kept as a prefab.
+    public static T Get<T>(string name) => Engine.All.Where(g => g.name == name).OrderBy(g => g.activeInHierarchy ? 0 : 1).First().GetComponent<T>();
 
     // The newest dialog box's text.
     public static ScrollText Box => GameObject.FindGameObjectsWithTag("Dialog").LastOrDefault()?.GetComponent<ScrollText>();
