@@ -51,6 +51,75 @@ public static class World
         player.Set<Member>(m => m.none = none);
         Areas(prefabs);
         People(prefabs, dialog, none, player);
+        PauseMenu(menu, player);
+    }
+
+    static GameObject Button(string name, GameObject parent) => Make(name, null, parent, typeof(Image), typeof(Button));
+
+    // The pause menu: the party's status and icons, a member's stats, and the settings.
+    static void PauseMenu(GameObject menu, GameObject player)
+    {
+        Make("MenuBorder", "Border", menu, typeof(Image));
+        GameObject[] members = new[] { "Brendan", "Chase", "Courtney", "Matilda" }.Select(n => Engine.All.FirstOrDefault(g => g.name == n)).ToArray();
+        GameObject status = Make("Status", null, menu, typeof(RectTransform), typeof(Status));
+        status.Set<Status>(s => { s.members = members; s.UIman = GameObject.FindGameObjectWithTag("Pause").GetComponent<UIManager>(); });
+        for (int i = 1; i <= 4; i++)
+        {
+            GameObject row = Make("Row " + i, null, status);
+            foreach (string bar in new[] { "HP", "MP" })
+            {
+                GameObject slider = Make(bar + " " + i, null, row, typeof(Slider));
+                Make("Background", null, slider, typeof(Image));
+                Make("Fill", null, slider, typeof(Image));
+                Make(bar + " Text " + i, null, slider, typeof(Text));
+            }
+            row.SetActive(false);
+        }
+        Make("Gold Text", null, Make("Gold", null, status, typeof(Image)), typeof(Text));
+
+        foreach (GameObject member in members)
+        {
+            GameObject icon = Make(member == null ? "Matilda" : member.name, "Member", menu);
+            Make("Icon", null, icon, typeof(Image)).Set<Image>(i => i.sprite = Art(icon.name)).gameObject.SetActive(false);
+        }
+
+        GameObject stats = Make("StatsPanel", null, menu, typeof(StatsMenu));
+        GameObject lines = Make("Lines", null, stats, typeof(Image));
+        Make("Left Stats", null, lines, typeof(Text));
+        Make("Right Stats", null, lines, typeof(Text));
+        Button("Stats Close", stats).Set<Button>(b => b.onClick.AddPersistentListener(stats, "SetActive", false));
+        stats.SetActive(false);
+        Button("Stats", menu).Set<Button>(b => b.onClick.AddPersistentListener(stats, "SetActive", true));
+
+        GameObject settings = Make("SettingsPanel", null, menu, typeof(Image));
+        var effects = Make("Effects", null, settings, typeof(Toggle), typeof(Effects)).GetComponent<Effects>();
+        var shadows = Make("Shadows", null, settings, typeof(Toggle), typeof(ShadowToggle)).GetComponent<ShadowToggle>();
+        GameObject colour = Make("Colour", null, settings, typeof(Dropdown), typeof(ColourChange));
+        var change = colour.GetComponent<ColourChange>();
+        colour.Set<Dropdown>(d => d.onValueChanged.AddPersistentListener(change, "OnValueChanged", d));
+        Button("Save", settings).Set<Button>(b =>
+        {
+            b.onClick.AddPersistentListener(effects, "Save");
+            b.onClick.AddPersistentListener(shadows, "Save");
+            b.onClick.AddPersistentListener(change, "Save");
+        });
+        Button("Back", settings).Set<Button>(b =>
+        {
+            b.onClick.AddPersistentListener(effects, "DontSave");
+            b.onClick.AddPersistentListener(shadows, "DontSave");
+            b.onClick.AddPersistentListener(change, "DontSave");
+            b.onClick.AddPersistentListener(settings, "SetActive", false);
+        });
+        settings.SetActive(false);
+        Button("Settings", menu).Set<Button>(b => b.onClick.AddPersistentListener(settings, "SetActive", true));
+
+        // Shadows under the trees and houses, that the Shadows setting hides.
+        foreach (var (x, y) in new[] { (-300f, 300f), (250f, 320f), (-120f, -260f) })
+        {
+            GameObject shadow = Make("Shadow", null, null, typeof(SpriteRenderer), typeof(Shadows));
+            shadow.transform.position = new Vector3(x, y, 0f);
+            shadow.Set<SpriteRenderer>(r => r.sprite = Art("Shadow"));
+        }
     }
 
     // The six areas GameManage knows, each with its music, its encounter chance and its name popup.

@@ -317,6 +317,7 @@ public class GameManage : MonoBehaviour
                 UIman.pauseScreen = 0;
                 menu.SetActive(false);
                 Time.timeScale = 1f;
+                preventBattle = true;
                 StartCoroutine(PreventBattle());
             }
             else if (!UIman.menu.activeSelf)
