@@ -24,13 +24,7 @@ public static class World
             g.UIman = pause.GetComponent<UIManager>();
             g.menu = menu;
         });
-        controller.Set<InventoryManager>(i =>
-        {
-            i.weapons = new GameObject[0];
-            i.armour = new GameObject[0];
-            i.spells = new GameObject[0];
-            i.items = new GameObject[0];
-        });
+        controller.Set<PartyManager>(p => p.members = new GameObject[0]);
 
         GameObject player = Make("Brendan", "Player", null, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(CircleCollider2D),
             typeof(SpriteRenderer), typeof(Animator), typeof(MemberStats), typeof(Member), typeof(Movement));
@@ -44,13 +38,14 @@ public static class World
         volume.profile.AddSettings<Vignette>();
         volume.profile.AddSettings<Bloom>();
         Make("Blizzard", "Blizzard", null, typeof(ParticleSystem));
-        Make("Inventory", "Inventory");
+        GameObject inventory = Make("Inventory", "Inventory");
 
         GameObject dialog = DialogBox("DialogBox", prefabs);
         GameObject none = Make("None", null, prefabs);
         player.Set<Member>(m => m.none = none);
         Areas(prefabs);
         People(prefabs, dialog, none, player);
+        Items.Build(prefabs, controller, player, inventory, canvas, dialog);
         PauseMenu(menu, player);
     }
 
@@ -79,7 +74,7 @@ public static class World
 
         foreach (GameObject member in members)
         {
-            GameObject icon = Make(member == null ? "Matilda" : member.name, "Member", menu);
+            GameObject icon = Make(member == null ? "Matilda" : member.name, "Member", menu, typeof(Member));
             Make("Icon", null, icon, typeof(Image)).Set<Image>(i => i.sprite = Art(icon.name)).gameObject.SetActive(false);
         }
 

@@ -21,7 +21,7 @@ public class PauseMenuTests
         game.Do("press escape");
         Assert.Equal((true, 1, 0f, 0.5f), (Manage.pause, UI.pauseScreen, Time.timeScale, AudioListener.volume));
         string screen = game.Do("show");
-        Assert.Contains("HP Text 1: HP: 60/60\nMP Text 1: MP: 20/20\n", screen);
+        Assert.Contains("HP Text 1: HP: 65/65\nMP Text 1: MP: 20/20\n", screen);
         Assert.DoesNotContain("HP Text 2", screen);
         Assert.Contains("Gold Text: <b>0</b>", screen);
         Assert.True(Icon("Brendan") && !Icon("Chase"));
@@ -45,13 +45,12 @@ public class PauseMenuTests
     }
 
     [Fact]
-    public void TheStatsPanelShowsBrendansStatsBasePlusBonus()
+    public void TheStatsPanelShowsBrendansStatsWithWhatHisEquippedGearAdds()
     {
         var game = new Game(2);
-        Game.Get<MemberStats>("Brendan").atk = 3;
         game.Do("press escape", "click Stats");
         string screen = game.Do("show");
-        Assert.Contains("Left Stats: Health: 60/60\nMana: 20/20\nAttack: 17\nDefense: 10\nSpeed: 12\n", screen);
+        Assert.Contains("Left Stats: Health: 65/65\nMana: 20/20\nAttack: 19\nDefense: 13\nSpeed: 12\n", screen);
         Assert.Contains("Right Stats: Avoid: 8\nAccuracy: 10\nDexterity: 6\nMagic: 4\nResistance: 6\n", screen);
     }
 
