@@ -25,7 +25,23 @@ public class Host
         Engine.RegisterScene(0, Scenes.Title);
         Engine.RegisterScene(1, Scenes.Intro);
         Engine.RegisterScene(2, World.Build);
+        Engine.FrameEnded += AnimationEvents;
         Engine.LoadScene(0);
+    }
+
+    // Animation events, played where the animation would reach them: GameOver.Load one second into
+    // the retry animation.
+    readonly System.Collections.Generic.Dictionary<Animator, int> playing = new System.Collections.Generic.Dictionary<Animator, int>();
+
+    void AnimationEvents()
+    {
+        foreach (GameOver over in UnityEngine.Object.FindObjectsOfType(typeof(GameOver)))
+        {
+            Animator anim = over.GetComponent<Animator>();
+            if (!anim.GetBool("retry")) continue;
+            if (!playing.ContainsKey(anim)) playing[anim] = Engine.frameCount;
+            else if (Engine.frameCount - playing[anim] == 60) Engine.Call(over, "Load");
+        }
     }
 
     // Plays one command; false once the game is to end.
@@ -65,10 +81,11 @@ public class Host
 
     static GameObject Find(string name) => Engine.All.Where(g => g.name == name).OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault();
 
-    void Act(string name, Action<GameObject> act)
+    void Act(string name, Action<GameObject> act) => Act(Find(name), act, name);
+
+    void Act(GameObject target, Action<GameObject> act, string name = null)
     {
-        GameObject target = Find(name);
-        if (target == null || !target.activeInHierarchy) { output.WriteLine("no " + name + " here"); return; }
+        if (target == null || !target.activeInHierarchy) { output.WriteLine("no " + (name ?? target?.name) + " here"); return; }
         act(target);
         Engine.Frame(Step);
     }
@@ -84,22 +101,21 @@ public class Host
         });
     }
 
+    // The pointer finds the UI element of that name before a world object of the same name.
     void Pointer(string name, bool click)
     {
-        Act(name, target =>
+        GameObject ui = Engine.All.LastOrDefault(g => g.name == name && g.activeInHierarchy && g.GetComponent<Selectable>() != null);
+        Act(ui != null ? ui : Find(name), target =>
         {
             Engine.Send(target, "OnMouseEnter");
-            if (Hovers.TryGetValue(target, out Action hover)) hover();
+            target.GetComponent<EventTrigger>()?.onPointerEnter.Invoke();
             if (!click) return;
             EventSystem.current.SetSelectedGameObject(target);
             Button button = target.GetComponent<Button>();
             if (button != null) { if (button.interactable) button.onClick.Invoke(); }
             else Engine.Send(target, "OnMouseDown");
-        });
+        }, name);
     }
-
-    // Pointer-enter handlers a scene sets (an EventTrigger's in Unity).
-    public static readonly System.Collections.Generic.Dictionary<GameObject, Action> Hovers = new System.Collections.Generic.Dictionary<GameObject, Action>();
 
     // Every active text on screen, one a line, by object name.
     public void Show()
@@ -109,7 +125,7 @@ public class Host
             Text text = g.GetComponent<Text>();
             if (text != null && text.enabled && text.text != "") output.WriteLine(g.name + ": " + text.text);
             TextMeshProUGUI tmp = g.GetComponent<TextMeshProUGUI>();
-            if (tmp != null && tmp.enabled && tmp.Visible() != "") output.WriteLine(g.name + ": " + tmp.Visible());
+            if (tmp != null && tmp.enabled && tmp.textInfo.characterCount > 0 && tmp.maxVisibleCharacters > 0) output.WriteLine(g.name + ": " + tmp.Visible());
         }
     }
 

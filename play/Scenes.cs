@@ -33,7 +33,7 @@ public static partial class Scenes
     // The dialog box: root tagged Menu > Box > the text tagged Dialog (ScrollText) and its Carat.
     public static GameObject DialogBox(string name, GameObject parent, string text = "")
     {
-        GameObject root = Make(name, "Menu", parent);
+        GameObject root = Make(name, "Menu", parent, typeof(RectTransform));
         GameObject box = Make("Box", null, root, typeof(Image));
         Make("DialogText", "Dialog", box, typeof(TextMeshProUGUI), typeof(AudioSource), typeof(ScrollText)).Set<TextMeshProUGUI>(t => { t.text = text; t.maxVisibleCharacters = 0; });
         box.transform.GetChild(0).GetComponent<AudioSource>().clip = Clip("Blip");

@@ -46,6 +46,7 @@ public static class World
         Areas(prefabs);
         People(prefabs, dialog, none, player);
         Items.Build(prefabs, controller, player, inventory, canvas, dialog);
+        controller.Set<GameManage>(g => g.battleWindow = Battles.Build(prefabs, canvas, pause.GetComponent<UIManager>()));
         PauseMenu(menu, player);
     }
 

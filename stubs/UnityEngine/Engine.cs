@@ -21,6 +21,8 @@ namespace UnityEngine
         static int pendingScene = -1;
 
         public static int frameCount { get; private set; }
+        // Called at the end of every frame: the host plays animation events here.
+        public static event Action FrameEnded;
         public static int scene { get; private set; } = -1;
         public static bool quit { get; internal set; }
         public static readonly List<string> errors = new List<string>();
@@ -55,7 +57,7 @@ namespace UnityEngine
         public static void Reset()
         {
             objects.Clear(); coroutines.Clear(); destroys.Clear(); scenes.Clear(); errors.Clear();
-            pendingScene = -1; scene = -1; quit = false; frameCount = 0;
+            pendingScene = -1; scene = -1; quit = false; frameCount = 0; FrameEnded = null;
             Time.Reset(); Input.Reset(); PlayerPrefs.DeleteAll(); AudioListener.volume = 1f;
             EventSystems.EventSystem.current.currentSelectedGameObject = null;
         }
@@ -264,6 +266,7 @@ namespace UnityEngine
                 DestroyNow(d.target);
             }
             objects.RemoveAll(g => g.destroyed);
+            FrameEnded?.Invoke();
             Input.EndFrame();
             if (pendingScene >= 0) LoadScene(pendingScene);
         }

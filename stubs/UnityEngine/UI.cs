@@ -62,6 +62,12 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
+    // The pointer handlers a scene sets on an object; the host's `hover` calls onPointerEnter.
+    public class EventTrigger : Behaviour
+    {
+        public UnityEngine.Events.UnityEvent onPointerEnter = new UnityEngine.Events.UnityEvent();
+    }
+
     public class EventSystem
     {
         public static EventSystem current { get; } = new EventSystem();
