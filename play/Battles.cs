@@ -103,7 +103,7 @@ public static class Battles
         var spots = new (string name, int location, int atk, int def, int avo, int acc, int dex, Vector3[] at)[]
         {
             ("Home", 0, 0, 0, 0, 0, 0, Party.Select((_, i) => new Vector3(60f + 15f * i, 40f - 25f * i, 0f)).ToArray()),
-            ("Guard", -1, 0, 5, 2, 0, 0, Party.Select((_, i) => new Vector3(90f + 15f * i, 40f - 25f * i, 0f)).ToArray()),
+            ("Rearguard", -1, 0, 5, 2, 0, 0, Party.Select((_, i) => new Vector3(90f + 15f * i, 40f - 25f * i, 0f)).ToArray()),
             ("Upper Flank", 1, 2, 0, 0, 2, 0, new[] { new Vector3(0f, 60f, 0f) }),
             ("Lower Flank", 2, 2, 0, 2, 0, 0, new[] { new Vector3(0f, -40f, 0f) }),
             ("Upper Rear", 11, 4, 0, 0, 0, 4, new[] { new Vector3(-90f, 60f, 0f) }),
