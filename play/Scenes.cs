@@ -35,7 +35,7 @@ public static partial class Scenes
     {
         GameObject root = Make(name, "Menu", parent, typeof(RectTransform));
         GameObject box = Make("Box", null, root, typeof(Image));
-        Make("DialogText", "Dialog", box, typeof(TextMeshProUGUI), typeof(AudioSource), typeof(ScrollText)).Set<TextMeshProUGUI>(t => { t.text = text; t.maxVisibleCharacters = 0; });
+        Make("DialogText", "Dialog", box, typeof(TextMeshProUGUI), typeof(AudioSource), typeof(ScrollText)).Set<TextMeshProUGUI>(t => t.text = text);
         box.transform.GetChild(0).GetComponent<AudioSource>().clip = Clip("Blip");
         Make("Carat", "Carat", box, typeof(Animator), typeof(AudioSource));
         return root;

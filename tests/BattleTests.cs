@@ -223,4 +223,122 @@ public class BattleTests
         Assert.True(hit.Success, Said);
         Assert.Equal(damage[hit.Groups[1].Value] + int.Parse(hit.Groups[2].Value), Game.Get<MemberStats>(hit.Groups[1].Value).damage);
     }
+
+    // Plays the battle as a player would, attacking with each member, until the window reaches the phase
+    // or goes; returns what the dialog boxes said.
+    static List<string> Fight(Game game, int until)
+    {
+        var said = new List<string>();
+        var read = new HashSet<ScrollText>();
+        for (int i = 0; i < 600 && Manage.wind != null && Manage.wind.GetComponent<BattleWindow>().phase != until; i++)
+        {
+            if (GameObject.Find("ActionMenu(Clone)") != null) game.Do("click Attack");
+            else if (GameObject.Find("ItemMenu(Clone)") != null) game.Do("click Done", "wait 2.1");
+            else if (GameObject.Find("MoveMenu(Clone)") != null)
+            {
+                string mover = Window.members.First(m => m != null && m.GetComponent<MemberStats>().alive).name;
+                game.Do("click Move " + mover, "wait 0.7", "click Skip");
+            }
+            ScrollText box = Game.Box;
+            if (box != null && !read.Contains(box) && !box.IsWriting && box.GetComponent<TextMeshProUGUI>().text != "")
+            {
+                read.Add(box);
+                said.Add(box.GetComponent<TextMeshProUGUI>().text);
+                game.Do("press space");
+            }
+            game.Do("wait 0.1");
+        }
+        return said;
+    }
+
+    [Fact]
+    public void InTheItemPhaseAPotionHealsAndARevivesBringsBackAMemberWhoIsDown()
+    {
+        var game = new Game(2);
+        game.Do("enter Chest 1", "press space");
+        game.Written();
+        game.Do("press space", "wait 1");
+        Begin(game, join: true);
+        (Enemy.atkBase, Enemy.health) = (0, 999);
+        Game.Get<MemberStats>("Brendan").damage = 30;
+        Game.Get<MemberStats>("Chase").damage = 999;
+        Fight(game, 4);
+        string screen = game.Do("wait 0.2", "show");
+        Assert.Contains("Phase: Item Phase", screen);
+        Assert.Contains("Item Count 1: <b>x3</b>", screen);
+        Assert.Equal(new[] { "Potion", "Revive", null }, Enumerable.Range(1, 3).Select(i => Game.Get<Image>("Item Slot " + i).sprite?.name));
+
+        game.Do("hover Item Slot 1", "click Item Slot 1", "click Info");
+        Assert.Equal("<b>Potion</b>\nHeals 20 HP.\nNo. of Uses: 1/1", Game.Get<Text>("Info Text").text);
+        game.Do("click Info Close", "click Use", "click Brendan", "wait 0.1");
+        Assert.Equal((10, 2), (Game.Get<MemberStats>("Brendan").damage, Game.Get<InventoryManager>("GameController").itemList["Potion"]));
+        Assert.Contains(Engine.All, g => g.name == "Potion" && g.GetComponent<AudioSource>().isPlaying && g.GetComponent<AudioSource>().clip.name == "Heal");
+        Assert.Contains("Item Count 1: <b>x2</b>", game.Do("show"));
+
+        Assert.False(Game.Get<MemberStats>("Chase").alive);
+        game.Do("hover Item Slot 2", "click Item Slot 2", "click Use", "click Chase", "wait 0.1");
+        Assert.True(Game.Get<MemberStats>("Chase").alive);
+        Assert.Equal(10, Game.Get<MemberStats>("Chase").healthCurrent);
+        Assert.Contains(Engine.All, g => g.name == "Revive" && g.GetComponent<AudioSource>().clip?.name == "Revive" && g.GetComponent<AudioSource>().isPlaying);
+        Assert.Null(Game.Get<Image>("Item Slot 2").sprite);
+
+        game.Do("click Done", "wait 2.1");
+        Assert.Contains("Phase: Movement Phase", game.Do("show"));
+    }
+
+    [Fact]
+    public void TheLastBlowWinsTheBattleWithItsGoldAndTheWorldComesBack()
+    {
+        var game = new Game(2);
+        game.Do("enter Plains of Rhinoxis", "wait 3");
+        Begin(game);
+        string enemy = Window.enemy.name;
+        int maxGold = Enemy.maxGold;
+        (Enemy.health, Enemy.atkBase, Enemy.defBase, Enemy.avoBase) = (1, 0, 0, -100);
+        List<string> said = Fight(game, 5);
+        Assert.Matches($"^Brendan finishes {enemy} off with \\d+ damage!!!$", said.Last());
+        string won = Said;
+        int gold = int.Parse(System.Text.RegularExpressions.Regex.Match(won, $"^{enemy} is defeated!!! Obtained (\\d+) gold!$").Groups[1].Value);
+        Assert.InRange(gold, maxGold / 10, maxGold - 1);
+        Assert.Equal(gold, Manage.gold);
+        Assert.Contains("Phase: Battle Won!", game.Do("show"));
+        Assert.Equal("Victory", Window.battleMusic.clip.name);
+        game.Do("press space", "wait 0.6");
+        Assert.True(Window.GetComponent<Animator>().GetBool("End"));
+        game.Do("wait 0.5");
+        Assert.True(Manage.wind == null);
+        Assert.False(Manage.battle || Manage.mute);
+        Assert.True(Game.Get<AudioSource>("Plains of Rhinoxis").isPlaying);
+        Assert.True(Manage.preventBattle);
+        game.Do("wait 5");
+        Assert.False(Manage.preventBattle);
+    }
+
+    static Game Lose()
+    {
+        var game = new Game(2);
+        Begin(game);
+        (Enemy.health, Enemy.atkBase, Enemy.accBase, Enemy.dexBase) = (999, 200, 0, 0);
+        Fight(game, 0);
+        return game;
+    }
+
+    [Fact]
+    public void WhenEveryMemberIsDownTheBattleIsLostAndRetryLoadsTheWorldAnew()
+    {
+        var game = Lose();
+        Assert.Contains("Phase: Battle Lost...", game.Do("show"));
+        Assert.False(Window.battleMusic.isPlaying);
+        Assert.NotNull(GameObject.Find("GameOver(Clone)"));
+        Assert.True(Window.battleMembers[0].GetComponent<Animator>().GetBool("down"));
+        GameManage before = Manage;
+        game.Do("click Retry", "wait 1.1");
+        Assert.Equal(2, Engine.scene);
+        Assert.True(before == null);
+        Assert.Equal((false, 0), (Manage.battle, Game.Get<MemberStats>("Brendan").damage));
+
+        game = Lose();
+        game.Do("click Quit");
+        Assert.True(Engine.quit);
+    }
 }

@@ -36,9 +36,11 @@ namespace UnityEngine
         // Builds objects with no Awake or OnEnable until the whole lot is made and set, as a scene loads.
         public static void Build(Action build)
         {
+            int first = objects.Count;
             building++;
             try { build(); }
             finally { building--; }
+            foreach (GameObject g in objects.Skip(first)) foreach (Component c in g.components) Serialized(c);
             if (building == 0) foreach (GameObject g in objects.ToList()) if (g.transform.parent is null) Refresh(g);
         }
 
@@ -91,7 +93,7 @@ namespace UnityEngine
             {
                 copy = CloneTree(source, null, map);
                 copy.name = source.name + "(Clone)";
-                foreach (var pair in map.ToList()) if (pair.Key is Component from) CopyFields(from, (Component)pair.Value, map);
+                foreach (var pair in map.ToList()) if (pair.Key is Component from) { CopyFields(from, (Component)pair.Value, map); Serialized((Component)pair.Value); }
             }
             finally { building--; }
             if (building == 0) Refresh(copy);
@@ -130,6 +132,19 @@ namespace UnityEngine
                     if (!own && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     if (Copy(f.GetValue(from), map, out object value)) f.SetValue(to, value);
                 }
+            }
+        }
+
+        // As Unity's serialiser leaves a script's fields: a string is never null, nor an array or a list.
+        static void Serialized(Component c)
+        {
+            if (c.GetType().Assembly == typeof(Engine).Assembly) return;
+            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.IsNotSerialized || !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.GetValue(c) != null) continue;
+                if (f.FieldType == typeof(string)) f.SetValue(c, "");
+                else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
             }
         }
 

@@ -537,7 +537,10 @@ public class BattleWindow : MonoBehaviour
             enemy.GetComponent<Animator>().SetInteger("atk", -2);
             enemy.GetComponent<Animator>().SetBool("atk", false);
 
-            phase = 4;
+            if (!over)
+            {
+                phase = 4;
+            }
 
             count = 0;
             order.Clear();
