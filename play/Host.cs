@@ -30,7 +30,7 @@ public class Host
     }
 
     // Animation events, played where the animation would reach them: GameOver.Load one second into
-    // the retry animation.
+    // the retry animation, Terrian.Splash one second into his fall.
     readonly System.Collections.Generic.Dictionary<Animator, int> playing = new System.Collections.Generic.Dictionary<Animator, int>();
 
     void AnimationEvents()
@@ -41,6 +41,13 @@ public class Host
             if (!anim.GetBool("retry")) continue;
             if (!playing.ContainsKey(anim)) playing[anim] = Engine.frameCount;
             else if (Engine.frameCount - playing[anim] == 60) Engine.Call(over, "Load");
+        }
+        foreach (Terrian terrian in UnityEngine.Object.FindObjectsOfType(typeof(Terrian)))
+        {
+            Animator anim = terrian.GetComponent<Animator>();
+            if (!anim.GetBool("fall")) continue;
+            if (!playing.ContainsKey(anim)) playing[anim] = Engine.frameCount;
+            else if (Engine.frameCount - playing[anim] == 60) Engine.Call(terrian, "Splash");
         }
     }
 

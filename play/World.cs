@@ -45,6 +45,7 @@ public static class World
         player.Set<Member>(m => m.none = none);
         Areas(prefabs);
         People(prefabs, dialog, none, player);
+        Story.Build(prefabs, controller, player, dialog, none);
         Items.Build(prefabs, controller, player, inventory, canvas, dialog);
         controller.Set<GameManage>(g => g.battleWindow = Battles.Build(prefabs, canvas, pause.GetComponent<UIManager>()));
         PauseMenu(menu, player);
