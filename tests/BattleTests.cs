@@ -226,7 +226,7 @@ public class BattleTests
 
     // Plays the battle as a player would, attacking with each member, until the window reaches the phase
     // or goes; returns what the dialog boxes said.
-    static List<string> Fight(Game game, int until)
+    public static List<string> Fight(Game game, int until)
     {
         var said = new List<string>();
         var read = new HashSet<ScrollText>();
