@@ -7,14 +7,6 @@ public class ChestTests
 {
     static InventoryManager Inventory => Game.Get<InventoryManager>("GameController");
 
-    static string Open(Game game, string chest)
-    {
-        game.Do("enter " + chest, "press space");
-        string said = game.Written();
-        game.Do("press space", "wait 1", "exit " + chest, "wait 1.1");
-        return said;
-    }
-
     [Fact]
     public void AChestWithAPotionOpensPutsItInTheInventoryAndPlaysTheItemJingle()
     {
@@ -49,10 +41,10 @@ public class ChestTests
     public void AnOpenedOrEmptyChestIsEmptyAndTheArticleFitsTheItem()
     {
         var game = new Game(2);
-        Assert.Equal("You found a Potion!", Open(game, "Chest 1"));
-        Assert.Equal("It's empty.", Open(game, "Chest 1"));
-        Assert.Equal("It's empty.", Open(game, "Chest 5"));
-        Assert.Equal("You found an Apple!", Open(game, "Chest 3"));
-        Assert.Equal("You found some Bread!", Open(game, "Chest 4"));
+        Assert.Equal("You found a Potion!", game.Talk("Chest 1"));
+        Assert.Equal("It's empty.", game.Talk("Chest 1"));
+        Assert.Equal("It's empty.", game.Talk("Chest 5"));
+        Assert.Equal("You found an Apple!", game.Talk("Chest 3"));
+        Assert.Equal("You found some Bread!", game.Talk("Chest 4"));
     }
 }

@@ -35,6 +35,15 @@ public class Game
     // The newest dialog box's text.
     public static ScrollText Box => GameObject.FindGameObjectsWithTag("Dialog").LastOrDefault()?.GetComponent<ScrollText>();
 
+    // Walks up to someone or something, presses space, reads what the box says, closes it and walks away.
+    public string Talk(string who)
+    {
+        Do("enter " + who, "press space");
+        string said = Written();
+        Do("press space", "wait 1", "exit " + who, "wait 1.1");
+        return said;
+    }
+
     ScrollText read;
 
     // Waits (at most 20 s) for a dialog box not read before to be written out; returns its text, or null where none came.

@@ -79,13 +79,13 @@ public class WorldTests
     public void TheSignChaseCourtneyAndTheGuardSpeak()
     {
         var game = new Game(2);
-        Assert.Equal("Kraxus Hollow", Talk(game, "Sign").Split('<', '>')[2]);
+        Assert.Equal("Kraxus Hollow", game.Talk("Sign").Split('<', '>')[2]);
         foreach (var (who, first, second) in new[] { ("Chase", "Come on Brendan! Let's go find Hannah!", "Hurry! Let's go!"),
             ("Courtney", "Brendan...<br><br><br>Let's see if Chase's lead knows something about Hannah...", "Let's head to Icemira...<br><br><br>...") })
         {
-            Assert.Equal(first, Talk(game, who));
+            Assert.Equal(first, game.Talk(who));
             Assert.Equal((who, who), (Game.Get<TextMeshProUGUI>("NameText").text, Game.Get<Image>("PortraitImage").sprite.name));
-            Assert.Equal(second, Talk(game, who));
+            Assert.Equal(second, game.Talk(who));
         }
 
         game.Do("bump Guard", "wait 0.5");
@@ -93,14 +93,6 @@ public class WorldTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Contains("<b>Guard:</b></color>\n<size=100%>The road south is closed.", game.Written());
         Assert.Equal(1f, Time.timeScale);
-    }
-
-    static string Talk(Game game, string who)
-    {
-        game.Do("enter " + who, "press space");
-        string said = game.Written();
-        game.Do("press space", "wait 1", "exit " + who, "wait 1.1");
-        return said;
     }
 
     [Fact]
