@@ -7,7 +7,7 @@ namespace TMPro
 {
     public class TMP_PageInfo
     {
-        public int firstCharacterIndex, lastCharacterIndex;
+        public int lastCharacterIndex;
     }
 
     public class TMP_TextInfo

@@ -45,7 +45,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { InvokePersistent(new object[0]); foreach (UnityAction c in calls.ToList()) c(); }
         protected override void ClearRuntime() => calls = new List<UnityAction>();
     }
@@ -54,7 +53,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0) { InvokePersistent(new object[] { arg0 }); foreach (UnityAction<T0> c in calls.ToList()) c(arg0); }
         protected override void ClearRuntime() => calls = new List<UnityAction<T0>>();
     }
