@@ -11,26 +11,10 @@ public static class Battles
 {
     static readonly string[] Party = { "Brendan", "Chase", "Courtney", "Matilda" };
 
-    static GameObject Button(string name, GameObject parent, Object target, string method, params object[] args)
-    {
-        GameObject b = Make(name, null, parent, typeof(Image), typeof(Button));
-        b.Set<Button>(x => x.onClick.AddPersistentListener(target, method, args));
-        return b;
-    }
-
-    // A bar (Slider) with its background, its fill and its text as child 2.
-    static Text Bar(string name, GameObject parent)
-    {
-        GameObject bar = Make(name, null, parent, typeof(Slider));
-        Make("Background", null, bar, typeof(Image));
-        Make("Fill", null, bar, typeof(Image));
-        return Make(name + " Text", null, bar, typeof(Text)).GetComponent<Text>();
-    }
-
     static GameObject Monster(GameObject prefabs, string name, int health, int atk, int def, int spd, int avo, int acc, int dex, int gold)
     {
         GameObject g = Make(name, null, prefabs, typeof(Animator), typeof(AudioSource), typeof(Battle), typeof(AIDecisionTree));
-        Bar(name + " HP", g);
+        Bar(name + " HP", g, name + " HP Text");
         g.Set<Battle>(b =>
         {
             (b.enemy, b.alive, b.maxHealth, b.health, b.maxGold, b.position) = (true, true, health, health, gold, new Vector3(-60f, 10f, 0f));
@@ -71,8 +55,8 @@ public static class Battles
             GameObject row = Make(name, null, window, typeof(Image), typeof(Button));
             row.Set<Button>(b => b.onClick.AddPersistentListener(ui, "SetUseOn"));
             GameObject bars = Make(name + " Bars", null, row);
-            Bar(name + " HP", bars);
-            Bar(name + " MP", bars);
+            Bar(name + " HP", bars, name + " HP Text");
+            Bar(name + " MP", bars, name + " MP Text");
             row.SetActive(false);
             return row;
         }).ToArray();

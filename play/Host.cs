@@ -35,20 +35,17 @@ public class Host
 
     void AnimationEvents()
     {
-        foreach (GameOver over in UnityEngine.Object.FindObjectsOfType(typeof(GameOver)))
-        {
-            Animator anim = over.GetComponent<Animator>();
-            if (!anim.GetBool("retry")) continue;
-            if (!playing.ContainsKey(anim)) playing[anim] = Engine.frameCount;
-            else if (Engine.frameCount - playing[anim] == 60) Engine.Call(over, "Load");
-        }
-        foreach (Terrian terrian in UnityEngine.Object.FindObjectsOfType(typeof(Terrian)))
-        {
-            Animator anim = terrian.GetComponent<Animator>();
-            if (!anim.GetBool("fall")) continue;
-            if (!playing.ContainsKey(anim)) playing[anim] = Engine.frameCount;
-            else if (Engine.frameCount - playing[anim] == 60) Engine.Call(terrian, "Splash");
-        }
+        foreach (GameOver over in UnityEngine.Object.FindObjectsOfType(typeof(GameOver))) AnimationEvent(over, "retry", "Load");
+        foreach (Terrian terrian in UnityEngine.Object.FindObjectsOfType(typeof(Terrian))) AnimationEvent(terrian, "fall", "Splash");
+    }
+
+    // Calls the event's method one second (60 frames) after the animator's flag starts its animation.
+    void AnimationEvent(MonoBehaviour script, string flag, string method)
+    {
+        Animator anim = script.GetComponent<Animator>();
+        if (!anim.GetBool(flag)) return;
+        if (!playing.ContainsKey(anim)) playing[anim] = Engine.frameCount;
+        else if (Engine.frameCount - playing[anim] == 60) Engine.Call(script, method);
     }
 
     // Plays one command; false once the game is to end.

@@ -16,6 +16,15 @@ public static class Items
         return g;
     }
 
+    // An instance of an item's prefab placed in the scene under its holder, as the editor places one.
+    static GameObject Placed(GameObject prefab, GameObject holder)
+    {
+        GameObject g = Object.Instantiate(prefab);
+        g.name = prefab.name;
+        g.transform.SetParent(holder.transform, false);
+        return g;
+    }
+
     static void Consumable(ItemStats s, int health, int uses, bool revive = false)
     {
         (s.health, s.consumable, s.maxUses, s.uses, s.revive) = (health, true, uses, uses, revive);
@@ -52,11 +61,11 @@ public static class Items
         controller.Set<InventoryManager>(i => (i.weapons, i.armour, i.spells, i.items) = (weapons, armour, spells, items));
 
         // Brendan starts with a sword and armour on; the party's bag holds two Potions and a Revive.
-        Make("Iron Sword", 1, "A plain iron blade.", player, s => s.atk = 5).Set<Item>(i => i.equipped = true);
-        Make("Leather Armour", 4, "Light and warm.", player, s => (s.def, s.health) = (3, 5)).Set<Item>(i => i.equipped = true);
-        Make("Potion", 0, "Heals 20 HP.", inventory, s => Consumable(s, 20, 1));
-        Make("Potion", 0, "Heals 20 HP.", inventory, s => Consumable(s, 20, 1));
-        Make("Revive", 0, "Brings a fallen member back.", inventory, s => Consumable(s, 10, 1, true));
+        Placed(weapons[0], player).Set<Item>(i => i.equipped = true);
+        Placed(armour[2], player).Set<Item>(i => i.equipped = true);
+        Placed(items[0], inventory);
+        Placed(items[0], inventory);
+        Placed(items[1], inventory);
 
         // The gear screen Member fills: slots tagged UI Item, each with its count, and the Equip mark.
         GameObject gear = Scenes.Make("Gear", null, canvas);

@@ -23,6 +23,23 @@ public static partial class Scenes
         return c;
     }
 
+    // A button; where a target is given, its OnClick calls that method of it.
+    public static GameObject Button(string name, GameObject parent, UnityEngine.Object target = null, string method = null, params object[] args)
+    {
+        GameObject b = Make(name, null, parent, typeof(Image), typeof(Button));
+        if (target != null) b.GetComponent<Button>().onClick.AddPersistentListener(target, method, args);
+        return b;
+    }
+
+    // A bar (Slider) with its background, its fill and its text as child 2.
+    public static Text Bar(string name, GameObject parent, string textName)
+    {
+        GameObject bar = Make(name, null, parent, typeof(Slider));
+        Make("Background", null, bar, typeof(Image));
+        Make("Fill", null, bar, typeof(Image));
+        return Make(textName, null, bar, typeof(Text)).GetComponent<Text>();
+    }
+
     public static Sprite Art(string name) => new Sprite { name = name };
     public static AudioClip Clip(string name) => new AudioClip { name = name };
 

@@ -16,17 +16,9 @@ public static class Story
         popup.AddComponent<AudioPause>().Also(a => { a.party = Clip("Party Jingle"); a.item = Clip("Item Jingle"); });
 
         // Matilda lies hurt near the temple; talking to her starts Cutscene2.
-        GameObject matilda = Scenes.Make("Matilda", "Party", null, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BoxCollider2D),
-            typeof(SpriteRenderer), typeof(Animator), typeof(NPC), typeof(Matilda), typeof(MemberStats), typeof(Cutscene2));
-        matilda.transform.position = new Vector3(4000f, 300f, 0f);
+        GameObject matilda = World.Talker("Matilda", "Party", 4000f, 300f, dialog, none, typeof(Matilda), typeof(MemberStats), typeof(Cutscene2));
         matilda.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
-        matilda.Set<Rigidbody2D>(r => r.constraints = RigidbodyConstraints2D.FreezeAll);
-        matilda.Set<CircleCollider2D>(c => c.isTrigger = true);
-        matilda.Set<SpriteRenderer>(r => r.sprite = Art("Matilda"));
-        Scenes.Make("Matilda Hurt", null, matilda, typeof(SpriteRenderer)).Set<SpriteRenderer>(r => r.sprite = Art("Blood"));
-        GameObject bubble = Scenes.Make("Matilda Bubble", null, matilda, typeof(Animator));
-        bubble.SetActive(false);
-        matilda.Set<NPC>(n => (n.bubble, n.dialog, n.none) = (bubble, dialog, none));
+        Scenes.Make("Matilda Hurt", null, matilda, typeof(SpriteRenderer)).Set<SpriteRenderer>(r => r.sprite = Art("Blood")).transform.SetAsFirstSibling();
         matilda.Set<Matilda>(m => m.port = Art("Matilda"));
         matilda.Set<MemberStats>(s => World.Stats(s, 38, 50, 8, 6, 11, 10, 12, 9, 18, 14));
         matilda.Set<Cutscene2>(c => (c.chars, c.dialog, c.popup, c.audioClip) = (new[] { chase, courtney }, dialog, popup, Clip("Party Jingle")));

@@ -51,8 +51,6 @@ public static class World
         PauseMenu(menu, player);
     }
 
-    static GameObject Button(string name, GameObject parent) => Make(name, null, parent, typeof(Image), typeof(Button));
-
     // The pause menu: the party's status and icons, a member's stats, and the settings.
     static void PauseMenu(GameObject menu, GameObject player)
     {
@@ -63,13 +61,7 @@ public static class World
         for (int i = 1; i <= 4; i++)
         {
             GameObject row = Make("Row " + i, null, status);
-            foreach (string bar in new[] { "HP", "MP" })
-            {
-                GameObject slider = Make(bar + " " + i, null, row, typeof(Slider));
-                Make("Background", null, slider, typeof(Image));
-                Make("Fill", null, slider, typeof(Image));
-                Make(bar + " Text " + i, null, slider, typeof(Text));
-            }
+            foreach (string bar in new[] { "HP", "MP" }) Bar(bar + " " + i, row, bar + " Text " + i);
             row.SetActive(false);
         }
         Make("Gold Text", null, Make("Gold", null, status, typeof(Image)), typeof(Text));
@@ -84,9 +76,9 @@ public static class World
         GameObject lines = Make("Lines", null, stats, typeof(Image));
         Make("Left Stats", null, lines, typeof(Text));
         Make("Right Stats", null, lines, typeof(Text));
-        Button("Stats Close", stats).Set<Button>(b => b.onClick.AddPersistentListener(stats, "SetActive", false));
+        Button("Stats Close", stats, stats, "SetActive", false);
         stats.SetActive(false);
-        Button("Stats", menu).Set<Button>(b => b.onClick.AddPersistentListener(stats, "SetActive", true));
+        Button("Stats", menu, stats, "SetActive", true);
 
         GameObject settings = Make("SettingsPanel", null, menu, typeof(Image));
         var effects = Make("Effects", null, settings, typeof(Toggle), typeof(Effects)).GetComponent<Effects>();
@@ -108,7 +100,7 @@ public static class World
             b.onClick.AddPersistentListener(settings, "SetActive", false);
         });
         settings.SetActive(false);
-        Button("Settings", menu).Set<Button>(b => b.onClick.AddPersistentListener(settings, "SetActive", true));
+        Button("Settings", menu, settings, "SetActive", true);
 
         // Shadows under the trees and houses, that the Shadows setting hides.
         foreach (var (x, y) in new[] { (-300f, 300f), (250f, 320f), (-120f, -260f) })
@@ -181,7 +173,7 @@ public static class World
     }
 
     // Someone to talk to: a trigger to walk into, a speech bubble and the dialog box.
-    static GameObject Talker(string name, string tag, float x, float y, GameObject dialog, GameObject none, params System.Type[] scripts)
+    public static GameObject Talker(string name, string tag, float x, float y, GameObject dialog, GameObject none, params System.Type[] scripts)
     {
         GameObject g = Make(name, tag, null, new[] { typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(Animator), typeof(NPC) }.Concat(scripts).ToArray());
         g.transform.position = new Vector3(x, y, 0f);
