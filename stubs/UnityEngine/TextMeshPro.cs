@@ -27,14 +27,15 @@ namespace TMPro
 
         public void ForceMeshUpdate() { }
 
-        // Recomputed from the current text: tags left out, <br> one character; one page.
+        // Recomputed from the current text: tags left out, <br> one character; one page, whose info a
+        // text with no characters leaves at its zero value, as TextMeshPro does.
         public TMP_TextInfo textInfo
         {
             get
             {
                 int count = Tag.Replace(text ?? "", m => m.Value == "<br>" ? "\n" : "").Length;
                 var info = new TMP_TextInfo { characterCount = count };
-                info.pageInfo[0].lastCharacterIndex = count - 1;
+                if (count > 0) info.pageInfo[0].lastCharacterIndex = count - 1;
                 return info;
             }
         }
