@@ -61,9 +61,9 @@ public class Host
             case "press": Input.Press(arg); Engine.Frame(Step); break;
             case "hold": Input.Hold(arg); break;
             case "release": Input.Release(arg); break;
-            case "enter": Touch(arg, "OnTriggerEnter2D", true); break;
-            case "exit": Touch(arg, "OnTriggerExit2D", true); break;
-            case "bump": Touch(arg, "OnCollisionEnter2D", false); break;
+            case "enter": Touch(arg, true, true); break;
+            case "exit": Touch(arg, true, false); break;
+            case "bump": Touch(arg, false, true); break;
             case "hover": Pointer(arg, false); break;
             case "click": Pointer(arg, true); break;
             case "toggle": Act(arg, g => g.GetComponent<Toggle>().isOn = !g.GetComponent<Toggle>().isOn); break;
@@ -95,13 +95,14 @@ public class Host
     }
 
     // The player walks into or out of a trigger, or into a solid collider.
-    void Touch(string name, string message, bool trigger)
+    void Touch(string name, bool trigger, bool enter)
     {
         Act(name, target =>
         {
             if (!target.GetComponents<Collider2D>().Any(c => c.enabled)) return;
             Collider2D player = GameObject.FindGameObjectWithTag("Player").GetComponent<Collider2D>();
-            Engine.Send(target, message, trigger ? (object)player : new Collision2D(player));
+            if (trigger) Engine.Trigger(target, player, enter);
+            else Engine.Send(target, "OnCollisionEnter2D", new Collision2D(player));
         });
     }
 

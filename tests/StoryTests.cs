@@ -38,7 +38,7 @@ public class StoryTests
         bool lookedAway = false, lookedBack = false;
         var lines = Lines(game, () => Manage.cutscene2, text =>
         {
-            if (text.StartsWith("Your brother!?")) lookedBack = anim.GetInteger("dirX") == 1;
+            if (text.StartsWith("And how is he")) lookedBack = anim.GetInteger("dirX") == 1;
             if (!text.StartsWith("My brother.")) return;
             game.Frames(1);
             lookedAway = anim.GetInteger("dirX") == -1;
@@ -55,6 +55,22 @@ public class StoryTests
         Assert.True(Game.Get<CircleCollider2D>("Matilda").enabled);
         game.Do("exit Matilda", "wait 1.1", "enter Matilda", "press space");
         Assert.EndsWith("The temple's just over there. He can't have gotten far...", game.Written());
+    }
+
+    // Issue 12: a space as Chase and Courtney walk in (Matilda's trigger is off, Brendan still in it) and
+    // one while the first box waits for its line neither opens Matilda's own talk nor closes that box.
+    [Fact]
+    public void SpacePressedEarlyInMatildasCutsceneSkipsNoLine()
+    {
+        var game = new Game(2);
+        AreaTests.JoinChaseAndCourtney(game);
+        game.Do("enter Matilda", "press space");
+        game.Written();
+        game.Do("press space", "wait 1", "press space", "wait 2.6", "press space");
+        Assert.Equal("Chase", Game.Box.diagName);
+        Assert.Equal(13, Lines(game, () => Manage.cutscene2).Count); // the rest of her 14 lines
+        Assert.True(Manage.cutscene2);
+        Assert.Empty(Engine.errors);
     }
 
     // Chase and Courtney join, and the party reaches the tower and its cutscene plays out into the boss battle.

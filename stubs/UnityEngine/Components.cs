@@ -58,6 +58,8 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
+        // The collider inside this trigger (the host's player), kept from the host's enter to its exit.
+        [System.NonSerialized] internal Collider2D inside;
         public override string Describe() => (isTrigger ? "trigger" : "solid") + (enabled ? "" : " off");
     }
     public class CircleCollider2D : Collider2D { }

@@ -71,6 +71,13 @@ namespace UnityEngine
         internal static void Refresh(GameObject g)
         {
             if (building > 0 || g is null || g.destroyed) return;
+            // A trigger switched off with a collider inside it sends the exit, as Physics 2D's callbacks on disable do.
+            foreach (Collider2D c in g.components.OfType<Collider2D>().Where(c => !c.enabled && c.inside != null).ToList())
+            {
+                Collider2D other = c.inside;
+                c.inside = null;
+                Send(g, "OnTriggerExit2D", other);
+            }
             foreach (Component c in g.components.ToList())
             {
                 if (!(c is MonoBehaviour m) || m.destroyed) continue;
@@ -308,6 +315,13 @@ namespace UnityEngine
         public static void Send(GameObject target, string method, params object[] args)
         {
             foreach (MonoBehaviour m in target.components.OfType<MonoBehaviour>().ToList()) if (!m.destroyed) Call(m, method, args);
+        }
+
+        // The host's contacts: other walks into (or out of) the triggers of target, which keep it while it is inside.
+        public static void Trigger(GameObject target, Collider2D other, bool enter)
+        {
+            foreach (Collider2D c in target.components.OfType<Collider2D>()) c.inside = enter && c.enabled && c.isTrigger ? other : null;
+            Send(target, enter ? "OnTriggerEnter2D" : "OnTriggerExit2D", other);
         }
 
         static void Log(Object where, Exception e)
