@@ -115,8 +115,8 @@ public class Member : MonoBehaviour
         {
             if(weapon.Value > 0)
             {
-                inventMan.Iweapons.TryGetValue(weapon.Value, out string listItem);
                 KeyValuePair<int, string> send = inventMan.Iweapons.FirstOrDefault(s => s.Value == weapon.Key);
+                inventMan.Iweapons.TryGetValue(send.Key, out string listItem);
 
                 if (weapons.ContainsKey(listItem) && weapon.Value > 0)
                 {
@@ -141,8 +141,8 @@ public class Member : MonoBehaviour
         {
             if(arm.Value > 0)
             {
-                inventMan.Iarmour.TryGetValue(arm.Value, out string listArm);
                 KeyValuePair<int, string> send = inventMan.Iarmour.FirstOrDefault(s => s.Value == arm.Key);
+                inventMan.Iarmour.TryGetValue(send.Key, out string listArm);
 
                 if (armour.ContainsKey(listArm) && arm.Value > 0)
                 {
@@ -227,9 +227,10 @@ public class Member : MonoBehaviour
                 gearItems[j].GetComponent<Image>().color = hide;
             }
 
-            foreach(int num in gearNum)
+            for(int x = 0; x < gearNum.Count; x++)
             {
-                if(gearNum.IndexOf(num) == j && num > 1)
+                int num = gearNum[x];
+                if(x == j && num > 1)
                 {
                     for(int n = 0; n < gearItems[j].transform.childCount; n++)
                     {
@@ -239,7 +240,7 @@ public class Member : MonoBehaviour
                             UIman.multiple = true;
                         }
                     }
-                } else if(gearNum.IndexOf(num) == j && num <= 1)
+                } else if(x == j && num <= 1)
                 {
                     UIman.multiple = false;
                 }
@@ -261,7 +262,7 @@ public class Member : MonoBehaviour
                 {
                     if(!removed)
                     {
-                        gearNum[x] -= 1;
+                        gearNum[y] -= 1;
                         removed = true;
                     }
                 }
@@ -277,8 +278,8 @@ public class Member : MonoBehaviour
         {
             if (weapon.Value > 0)
             {
-                inventMan.Iweapons.TryGetValue(weapon.Value, out string listItem);
                 KeyValuePair<int, string> send = inventMan.Iweapons.FirstOrDefault(s => s.Value == weapon.Key);
+                inventMan.Iweapons.TryGetValue(send.Key, out string listItem);
 
                 if (weapons.ContainsKey(listItem) && weapon.Value > 0)
                 {
@@ -303,8 +304,8 @@ public class Member : MonoBehaviour
         {
             if (arm.Value > 0)
             {
-                inventMan.Iarmour.TryGetValue(arm.Value, out string listArm);
                 KeyValuePair<int, string> send = inventMan.Iarmour.FirstOrDefault(s => s.Value == arm.Key);
+                inventMan.Iarmour.TryGetValue(send.Key, out string listArm);
 
                 if (armour.ContainsKey(listArm) && arm.Value > 0)
                 {

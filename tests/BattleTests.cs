@@ -39,7 +39,12 @@ public class BattleTests
         game.Do("hold right");
         for (int i = 0; i < 120 && Manage.wind == null; i++) game.Do("wait 1");
         Assert.NotNull(Manage.wind);
-        Assert.True(Manage.battle && Manage.mute);
+        // The battle holds for as long as its window is open, past the five seconds a roll waits.
+        for (int i = 0; i < 360; i++)
+        {
+            Assert.True(Manage.battle && Manage.mute);
+            game.Frames(1);
+        }
         game.Do("wait 0.1");
         Assert.False(Game.Get<AudioSource>("Plains of Rhinoxis").isPlaying);
     }
@@ -202,7 +207,7 @@ public class BattleTests
 
         // Weights: 100 each, less 50 where half the avoid beats the enemy's accuracy, 25 more when hurt and
         // when acting after the enemy, and 100, 75, 50 or 25 by the place of its health, defence and avoid
-        // among those weighed so far, lowest first.
+        // among all in the battle, lowest first.
         foreach (Battle b in Window.order.Select(o => o.GetComponent<Battle>()).Where(b => !b.enemy))
         {
             (b.health, b.maxHealth, b.defBase, b.def, b.avoBase, b.avo, b.atkBase, b.atk) = (30, 30, 10, 0, 10, 0, 5, 0);
@@ -213,7 +218,7 @@ public class BattleTests
         Figure("Brendan").health = 20;
         var tree = Window.enemy.GetComponent<AIDecisionTree>();
         tree.PickTarget();
-        Assert.Equal(new[] { 100 - 50 + 25 + 100 + 100 + 100, 0, 100 + 25 + 100 + 75 + 75, 100 - 50 + 25 + 25 + 100 + 75 + 50 }, tree.weight);
+        Assert.Equal(new[] { 100 - 50 + 75 + 75 + 50, 0, 100 + 25 + 75 + 75 + 75, 100 - 50 + 25 + 25 + 100 + 75 + 50 }, tree.weight);
         Assert.Equal(tree.weightSort[tree.target], tree.weight[Window.target]);
 
         var damage = Window.members.Where(m => m != null).ToDictionary(m => m.name, m => m.GetComponent<MemberStats>().damage);
@@ -222,6 +227,13 @@ public class BattleTests
         var hit = System.Text.RegularExpressions.Regex.Match(Said, $"^{Window.enemy.name} (?:attacks|lands a critical hit on) (\\w+)(?: twice)? for (\\d+) damage");
         Assert.True(hit.Success, Said);
         Assert.Equal(damage[hit.Groups[1].Value] + int.Parse(hit.Groups[2].Value), Game.Get<MemberStats>(hit.Groups[1].Value).damage);
+
+        // As fast as another, each still acts once, the party first.
+        Window.order.Clear();
+        Window.speed.Clear();
+        Enemy.spdBase = Figure("Courtney").spdBase + Figure("Courtney").spd;
+        Window.Battle();
+        Assert.Equal(new[] { "Chase", "Courtney", Window.enemy.name, "Brendan" }, Window.order.Select(o => o.name));
     }
 
     // Plays the battle as a player would, attacking with each member, until the window reaches the phase
@@ -284,6 +296,17 @@ public class BattleTests
 
         game.Do("click Done", "wait 2.1");
         Assert.Contains("Phase: Movement Phase", game.Do("show"));
+
+        // Five Potions and five Revives, as many as there are kinds of item: each slot shows its own count.
+        game = new Game(2);
+        Game.Give("Potion", "Inventory", 3);
+        Game.Give("Revive", "Inventory", 4);
+        Begin(game);
+        (Enemy.atkBase, Enemy.health) = (0, 999);
+        Fight(game, 4);
+        screen = game.Do("wait 0.2", "show");
+        Assert.Contains("Item Count 1: <b>x5</b>", screen);
+        Assert.Contains("Item Count 2: <b>x5</b>", screen);
     }
 
     [Fact]

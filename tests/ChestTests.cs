@@ -35,6 +35,14 @@ public class ChestTests
         Assert.Equal("", Game.Get<Text>("Count 2").text);
         Assert.Equal(new[] { "Gear Slot 1", "Gear Slot 2" }, GameObject.FindGameObjectsWithTag("Equip").Select(e => e.transform.parent.name).OrderBy(n => n));
         Assert.Equal("You found an Iron Sword!", game.Written());
+
+        // Four swords and four armours, as many as there are kinds of each: each slot shows its own count.
+        game = new Game(2);
+        Game.Give("Iron Sword", "Player", 2);
+        Game.Give("Leather Armour", "Player", 3);
+        game.Do("enter Chest 2", "press space", "wait 1.4");
+        Assert.Equal(new[] { "Iron Sword", "Leather Armour" }, Enumerable.Range(1, 2).Select(i => Game.Get<Image>("Gear Slot " + i).sprite?.name));
+        Assert.Equal(("<b>x4</b>", "<b>x4</b>"), (Game.Get<Text>("Count 1").text, Game.Get<Text>("Count 2").text));
     }
 
     [Fact]

@@ -32,6 +32,18 @@ public class Game
     // The component of the object of that name, an active one before one kept as a prefab.
     public static T Get<T>(string name) => Engine.All.Where(g => g.name == name).OrderBy(g => g.activeInHierarchy ? 0 : 1).First().GetComponent<T>();
 
+    // Puts copies of an item's prefab under its holder (the Player, or the Inventory), as the scene places the starting ones.
+    public static void Give(string item, string holderTag, int copies)
+    {
+        GameObject prefab = Engine.All.First(g => g.name == item && !g.activeInHierarchy);
+        for (int i = 0; i < copies; i++)
+        {
+            GameObject copy = Object.Instantiate(prefab);
+            copy.name = item;
+            copy.transform.SetParent(GameObject.FindGameObjectWithTag(holderTag).transform, false);
+        }
+    }
+
     // The newest dialog box's text.
     public static ScrollText Box => GameObject.FindGameObjectsWithTag("Dialog").LastOrDefault()?.GetComponent<ScrollText>();
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -590,7 +591,7 @@ public class BattleWindow : MonoBehaviour
         speed.Sort();
         speed.Reverse();
 
-        foreach (int s in speed)
+        foreach (int s in speed.Distinct())
         {
             foreach (GameObject bm in battleMembers)
             {

@@ -270,7 +270,10 @@ public class GameManage : MonoBehaviour
         if (random > 0.0f)
         {
             yield return new WaitForSecondsRealtime(5.0f);
-            battle = false;
+            if (wind == null)
+            {
+                battle = false;
+            }
             random = 0.0f;
         }
     }

@@ -99,8 +99,8 @@ public class InventoryManager : MonoBehaviour {
         foreach (var item in itemList) {
             int num = 0;
             if (item.Value > 0) {
-                Iitems.TryGetValue(item.Value, out string name);
                 var itemName = Iitems.FirstOrDefault(s => s.Value == item.Key);
+                Iitems.TryGetValue(itemName.Key, out string name);
                 if (itemList.ContainsKey(name) && item.Value > 0) {
                     itemNum.Add(item.Value);
                     for (int i = 0; i < items.Length; i++) {
@@ -128,15 +128,16 @@ public class InventoryManager : MonoBehaviour {
                 itemSlots[i].GetComponent<Image>().sprite = null;
                 itemSlots[i].GetComponent<Image>().color = hide;
             }
-            foreach (var num in itemNum) {
-                if (itemNum.IndexOf(num) == i && num > 1) {
+            for (int n = 0; n < itemNum.Count; n++) {
+                int num = itemNum[n];
+                if (n == i && num > 1) {
                     for (int c = 0; c < itemSlots[i].transform.childCount; c++) {
                         if (itemSlots[i].transform.GetChild(c).name.Contains("Count")) {
                             itemSlots[i].transform.GetChild(c).GetComponent<Text>().text = "<b>x" + num + "</b>";
                             UIman.multiple = true;
                         }
                     }
-                } else if (itemNum.IndexOf(num) == i && num <= 1) {
+                } else if (n == i && num <= 1) {
                     UIman.multiple = false;
                 }
             }

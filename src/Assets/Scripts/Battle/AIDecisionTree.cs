@@ -54,7 +54,17 @@ public class AIDecisionTree : MonoBehaviour
             members.Add(member);
             membBatt.Add(member.GetComponent<Battle>());
             weight.Add(0);
+            healthSort.Add(member.GetComponent<Battle>().health);
+            defSort.Add(member.GetComponent<Battle>().defBase + member.GetComponent<Battle>().def);
+            avoSort.Add(member.GetComponent<Battle>().avoBase + member.GetComponent<Battle>().avo);
+            if (member.GetComponent<Battle>().enemy)
+            {
+                self = member;
+            }
         }
+        healthSort.Sort();
+        defSort.Sort();
+        avoSort.Sort();
         for (int i = 0; i < BattleWindow.GetComponent<BattleWindow>().order.Count; i++)
         {
             if (BattleWindow.GetComponent<BattleWindow>().order[i] != null)
@@ -67,14 +77,6 @@ public class AIDecisionTree : MonoBehaviour
             health.Add(members[i].GetComponent<Battle>().health);
             def.Add(members[i].GetComponent<Battle>().defBase + members[i].GetComponent<Battle>().def);
             avo.Add(members[i].GetComponent<Battle>().avoBase + members[i].GetComponent<Battle>().avo);
-
-            healthSort.Add(members[i].GetComponent<Battle>().health);
-            defSort.Add(members[i].GetComponent<Battle>().defBase + members[i].GetComponent<Battle>().def);
-            avoSort.Add(members[i].GetComponent<Battle>().avoBase + members[i].GetComponent<Battle>().avo);
-
-            healthSort.Sort();
-            defSort.Sort();
-            avoSort.Sort();
 
             membBatt[i] = members[i].GetComponent<Battle>();
 
