@@ -17,7 +17,7 @@ public static class Items
     }
 
     // An instance of an item's prefab placed in the scene under its holder, as the editor places one.
-    static GameObject Placed(GameObject prefab, GameObject holder)
+    public static GameObject Placed(GameObject prefab, GameObject holder)
     {
         GameObject g = Object.Instantiate(prefab);
         g.name = prefab.name;

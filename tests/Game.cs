@@ -36,12 +36,7 @@ public class Game
     public static void Give(string item, string holderTag, int copies)
     {
         GameObject prefab = Engine.All.First(g => g.name == item && !g.activeInHierarchy);
-        for (int i = 0; i < copies; i++)
-        {
-            GameObject copy = Object.Instantiate(prefab);
-            copy.name = item;
-            copy.transform.SetParent(GameObject.FindGameObjectWithTag(holderTag).transform, false);
-        }
+        for (int i = 0; i < copies; i++) Items.Placed(prefab, GameObject.FindGameObjectWithTag(holderTag));
     }
 
     // The newest dialog box's text.
