@@ -11,7 +11,7 @@ public class PartyManager : MonoBehaviour
     void Start()
     {
         player = GameObject.FindGameObjectWithTag("Player");
-        party.Add(0, player.name.ToString());
+        party.Add(0, player.name);
 
 
     }

@@ -280,7 +280,7 @@ public class GameManage : MonoBehaviour
 
     public void Battle()
     {
-        wind = Instantiate(battleWindow) as GameObject;
+        wind = Instantiate(battleWindow);
         battle = true;
         mute = true;
     }
@@ -297,7 +297,7 @@ public class GameManage : MonoBehaviour
 
         if (bossDown && !battle)
         {
-            GameObject cutscene = Instantiate(Cutscene4) as GameObject;
+            GameObject cutscene = Instantiate(Cutscene4);
             cutscene.transform.SetParent(gameObject.transform);
         }
         StopCoroutine(EndBattle());

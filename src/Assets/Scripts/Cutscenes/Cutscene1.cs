@@ -91,8 +91,8 @@ public class Cutscene1 : MonoBehaviour
         {
             if (gameMan.GetComponent<GameManage>().dialog == false)
             {
-                gameMan.GetComponent<PartyManager>().party.Add(1, chars[0].name.ToString());
-                gameMan.GetComponent<PartyManager>().party.Add(2, chars[1].name.ToString());
+                gameMan.GetComponent<PartyManager>().party.Add(1, chars[0].name);
+                gameMan.GetComponent<PartyManager>().party.Add(2, chars[1].name);
                 StartCoroutine(Destroy());
             }
         }

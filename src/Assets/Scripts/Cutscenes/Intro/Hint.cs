@@ -52,7 +52,7 @@ public class Hint : MonoBehaviour
         start = true;
         if (diagBox == null && dialogText == null)
         {
-            diagBox = Instantiate(dialog) as GameObject;
+            diagBox = Instantiate(dialog);
             dialogbox = diagBox.transform.GetChild(0).transform.GetChild(0).gameObject;
             dialogbox.GetComponentInChildren<TextMeshProUGUI>().text = "";
             gameMan.GetComponent<GameManage>().NPC = "Cutscene";

@@ -81,7 +81,7 @@ public class Intro : MonoBehaviour
 
     public IEnumerator Dialog()
     {
-        GameObject diag = Instantiate(dialogBox) as GameObject;
+        GameObject diag = Instantiate(dialogBox);
         dialogText = diag.transform.GetChild(0).transform.GetChild(0).gameObject;
         StringBuilder sb = new StringBuilder();
         if (count == 0)
