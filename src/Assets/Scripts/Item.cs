@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 
 public class Item : MonoBehaviour {
@@ -184,21 +183,18 @@ public class Item : MonoBehaviour {
     public void RemoveItem() {
         foreach (var weapon in inventMan.Iweapons) {
             inventMan.Iweapons.TryGetValue(weapon.Key, out string name);
-            var itemName = inventMan.Iweapons.FirstOrDefault(s => s.Value == weapon.Value);
             if (gameObject.name == name && found == owner) {
                 member.weapons[weapon.Value] -= 1;
             }
         }
         foreach (var arm in inventMan.Iarmour) {
             inventMan.Iarmour.TryGetValue(arm.Key, out string name);
-            var itemName = inventMan.Iarmour.FirstOrDefault(s => s.Value == arm.Value);
             if (gameObject.name == name && found == owner) {
                 member.armour[arm.Value] -= 1;
             }
         }
         foreach (var item in inventMan.Iitems) {
             inventMan.Iitems.TryGetValue(item.Key, out string name);
-            var itemName = inventMan.Iitems.FirstOrDefault(s => s.Value == item.Value);
             if (gameObject.name == name) {
                 inventMan.itemList[item.Value] -= 1;
             }
@@ -216,7 +212,6 @@ public class Item : MonoBehaviour {
 
             foreach (var weapon in inventMan.Iweapons) {
                 inventMan.Iweapons.TryGetValue(weapon.Key, out string name);
-                var itemName = inventMan.Iweapons.FirstOrDefault(s => s.Value == weapon.Value);
                 if (gameObject.name == name && found == owner) {
                     member.weapons[weapon.Value] += 1;
                     added = true;
@@ -224,7 +219,6 @@ public class Item : MonoBehaviour {
             }
             foreach (var arm in inventMan.Iarmour) {
                 inventMan.Iarmour.TryGetValue(arm.Key, out string name);
-                var itemName = inventMan.Iarmour.FirstOrDefault(s => s.Value == arm.Value);
                 if (gameObject.name == name && found == owner) {
                     member.armour[arm.Value] += 1;
                     added = true;
@@ -232,7 +226,6 @@ public class Item : MonoBehaviour {
             }
             foreach (var item in inventMan.Iitems) {
                 inventMan.Iitems.TryGetValue(item.Key, out string name);
-                var itemName = inventMan.Iitems.FirstOrDefault(s => s.Value == item.Value);
                 if (gameObject.name == name && newItem) {
                     inventMan.itemList[item.Value] += 1;
                     added = true;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Linq;
 
 public class ItemStats : MonoBehaviour {
     private GameManage gameMan;
@@ -73,7 +72,6 @@ public class ItemStats : MonoBehaviour {
     public void LoadItems() {
         foreach (var items in inventMan.Iitems) {
             inventMan.Iitems.TryGetValue(items.Key, out string name);
-            var itemName = inventMan.Iitems.FirstOrDefault(s => s.Value == items.Value);
             if (gameObject.name == name && !gameObject.GetComponent<Item>().added && inventMan.itemList.ContainsKey(name)) {
                 inventMan.itemList[items.Value] += 1;
                 gameObject.GetComponent<Item>().added = true;

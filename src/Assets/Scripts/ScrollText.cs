@@ -146,9 +146,8 @@ public class ScrollText : MonoBehaviour
     private IEnumerator Start()
     {
 		text.ForceMeshUpdate();
-        var totalVisibleCharacters = text.textInfo.characterCount;
         var counter = 0;
-        var a = 0;
+        var visibleCount = 0;
 
         yield return new WaitForSecondsRealtime(0.5f);
 
@@ -156,10 +155,10 @@ public class ScrollText : MonoBehaviour
 
         while (true)
         {
-			a = counter % (text.textInfo.characterCount + 1);
-            text.maxVisibleCharacters = a;  
+			visibleCount = counter % (text.textInfo.characterCount + 1);
+            text.maxVisibleCharacters = visibleCount;  
 
-            if (text.textInfo.pageInfo[(CurrentPage)].lastCharacterIndex >= a)
+            if (text.textInfo.pageInfo[(CurrentPage)].lastCharacterIndex >= visibleCount)
             {
                 caratAnim.SetBool("isBlink", false);
                 IsWriting = true;
