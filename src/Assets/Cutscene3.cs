@@ -11,7 +11,7 @@ public class Cutscene3 : MonoBehaviour
     public GameObject popup;
     public string curName;
     public Sprite curPort;
-    private AudioSource audioClip;
+    private AudioSource audioSource;
     private GameObject dialogbox;
     private GameObject dialogText;
     private GameObject diagBox;
@@ -39,7 +39,7 @@ public class Cutscene3 : MonoBehaviour
         courtneyAnim = chars[1].GetComponent<Animator>();
         matildaAnim = chars[2].GetComponent<Animator>();
         terrianAnim = chars[3].GetComponent<Animator>();
-        audioClip = GetComponent<AudioSource>();
+        audioSource = GetComponent<AudioSource>();
         gameMan.GetComponent<GameManage>().NPC = "Cutscene";
         bounds = GameObject.FindGameObjectsWithTag("Bounds");
     }
@@ -92,7 +92,7 @@ public class Cutscene3 : MonoBehaviour
             if (dialogText == null)
             {
                 gameMan.GetComponent<GameManage>().dialog = true;
-                audioClip.Pause();
+                audioSource.Pause();
                 StartCoroutine(Dialog());
             }
         }
@@ -108,7 +108,7 @@ public class Cutscene3 : MonoBehaviour
             if (dialogText == null)
             {
                 gameMan.GetComponent<GameManage>().dialog = true;
-                audioClip.UnPause();
+                audioSource.UnPause();
                 StartCoroutine(Dialog());
             }
         }
@@ -136,7 +136,7 @@ public class Cutscene3 : MonoBehaviour
                     bounds[i].GetComponent<AudioSource>().Stop();
                 }
             }
-            audioClip.Play();
+            audioSource.Play();
 
             if (!init)
             {
@@ -434,7 +434,7 @@ public class Cutscene3 : MonoBehaviour
         gameMan.GetComponent<GameManage>().dialog = false;
         gameMan.GetComponent<GameManage>().NPC = "";
         gameMan.GetComponent<GameManage>().cutscene3 = true;
-        audioClip.Stop();
+        audioSource.Stop();
         foreach(BoxCollider2D b in gameObject.GetComponents<BoxCollider2D>())
         {
             Destroy(b);

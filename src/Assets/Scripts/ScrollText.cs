@@ -15,7 +15,7 @@ public class ScrollText : MonoBehaviour
 	private Animator anim;
 	private Animator animName;
 	private Animator animPort;
-	private AudioSource audioClip;
+	private AudioSource audioSource;
     private GameObject gameMan;
     private UIManager UIman;
 
@@ -63,7 +63,7 @@ public class ScrollText : MonoBehaviour
             animPort.SetBool("isEnd", true);
         }
         caratAnim = carat.GetComponent<Animator>();
-        audioClip = GetComponent<AudioSource>();
+        audioSource = GetComponent<AudioSource>();
         carat.GetComponent<AudioSource>().enabled = false;
         IsWriting = true;
 		text = GetComponent<TextMeshProUGUI>();
@@ -151,7 +151,7 @@ public class ScrollText : MonoBehaviour
 
         yield return new WaitForSecondsRealtime(0.5f);
 
-        audioClip.Play();
+        audioSource.Play();
 
         while (true)
         {
@@ -167,7 +167,7 @@ public class ScrollText : MonoBehaviour
             else
             {
                 IsWriting = false;
-                audioClip.Stop();
+                audioSource.Stop();
                 if (CurrentPage + 1 == text.textInfo.pageCount)
                 {
                     caratAnim.SetBool("endBlink", true);

@@ -6,7 +6,7 @@ public class AudioPause : MonoBehaviour
     public AudioClip party;
     public AudioClip item;
     GameObject[] bounds;
-    AudioSource audioClip;
+    AudioSource audioSource;
     AudioSource audioOther;
     GameObject gameMan;
 
@@ -16,7 +16,7 @@ public class AudioPause : MonoBehaviour
     {
         gameMan = GameObject.FindGameObjectWithTag("GameController");
         bounds = GameObject.FindGameObjectsWithTag("Bounds");
-        audioClip = GetComponent<AudioSource>();
+        audioSource = GetComponent<AudioSource>();
 
         foreach (GameObject bound in bounds)
         {
@@ -31,13 +31,13 @@ public class AudioPause : MonoBehaviour
 
         if (gameMan.GetComponent<GameManage>().NPC == "Cutscene")
         {
-            audioClip.clip = party;
-            audioClip.Play();
+            audioSource.clip = party;
+            audioSource.Play();
         }
         else
         {
-            audioClip.clip = item;
-            audioClip.Play();
+            audioSource.clip = item;
+            audioSource.Play();
         }
         
     }

@@ -26,14 +26,14 @@ public class Intro : MonoBehaviour
 
     public int count;
 
-    private AudioSource audioClip;
+    private AudioSource audioSource;
 
     private GameObject BG;
 
     // Start is called before the first frame update
     void Start()
     {
-        audioClip = GetComponent<AudioSource>();
+        audioSource = GetComponent<AudioSource>();
         BG = GameObject.FindGameObjectWithTag("BG");
         count = 0;
         StartCoroutine(Wait());
@@ -71,7 +71,7 @@ public class Intro : MonoBehaviour
 
     IEnumerator Footsteps()
     {
-        audioClip.Play();
+        audioSource.Play();
         count = 12;
         start = true;
         yield return new WaitForSecondsRealtime(2.0f);
@@ -211,7 +211,7 @@ public class Intro : MonoBehaviour
 
     IEnumerator BGTransition()
     {
-        audioClip.Stop();
+        audioSource.Stop();
         count = 15;
         start = true;
         BG.GetComponent<AudioSource>().Play();
