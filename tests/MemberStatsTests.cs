@@ -17,17 +17,17 @@ public class MemberStatsTests
             stats.healthBase = 30; stats.health = 5; stats.manaBase = 10; stats.mana = 2;
             stats.damage = 12; stats.expend = 4;
         });
-        Engine.Frame(1 / 60f);
+        Engine.Frame(Host.Step);
         Assert.Equal((35, 23, 12, 8, true), (stats.healthMax, stats.healthCurrent, stats.manaMax, stats.manaCurrent, stats.alive));
 
         stats.damage = 50; stats.expend = 20;
-        Engine.Frame(1 / 60f);
-        Engine.Frame(1 / 60f);
+        Engine.Frame(Host.Step);
+        Engine.Frame(Host.Step);
         Assert.Equal((0, 0, false, 35, 12), (stats.healthCurrent, stats.manaCurrent, stats.alive, stats.damage, stats.expend));
 
         stats.damage = -10;
-        Engine.Frame(1 / 60f);
-        Engine.Frame(1 / 60f);
+        Engine.Frame(Host.Step);
+        Engine.Frame(Host.Step);
         Assert.Equal((35, true, 0), (stats.healthCurrent, stats.alive, stats.damage));
     }
 }
