@@ -57,7 +57,7 @@ public class StoryTests
         Assert.EndsWith("The temple's just over there. He can't have gotten far...", game.Written());
     }
 
-    // Issue 12: a space as Chase and Courtney walk in (Matilda's trigger is off, Brendan still in it) and
+    // A space as Chase and Courtney walk in (Matilda's trigger is off, Brendan still in it) and
     // one while the first box waits for its line neither opens Matilda's own talk nor closes that box.
     [Fact]
     public void SpacePressedEarlyInMatildasCutsceneSkipsNoLine()
