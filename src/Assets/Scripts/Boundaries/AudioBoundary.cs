@@ -139,7 +139,7 @@ public class AudioBoundary : MonoBehaviour
             {
                 popup.GetComponentInChildren<Text>().color = Color.white;
             }
-            popup.GetComponentInChildren<Text>().text = area + "";
+            popup.GetComponentInChildren<Text>().text = area;
             Destroy(popup, 3);
             yield return new WaitForSecondsRealtime(3);
             area = "";
