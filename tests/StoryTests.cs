@@ -33,6 +33,8 @@ public class StoryTests
     {
         var game = new Game(2);
         AreaTests.JoinChaseAndCourtney(game);
+        // Lying turned about y as well, she gets up keeping that turn.
+        Game.Get<Transform>("Matilda").rotation = Quaternion.Euler(0f, 180f, 90f);
         game.Do("enter Matilda", "press space");
         var anim = Game.Get<Animator>("Brendan");
         bool lookedAway = false, lookedBack = false;
@@ -44,6 +46,7 @@ public class StoryTests
             lookedAway = anim.GetInteger("dirX") == -1;
         });
         Assert.Equal(14, lines.Count);
+        Assert.Equal(Quaternion.Euler(0f, 180f, 0f).ToString(), Game.Get<Transform>("Matilda").rotation.ToString());
         Assert.EndsWith("Damn it! Wait... who are you people?", lines[0]);
         Assert.Equal("Chase: We're here looking for a powerful mage.", lines[1]);
         Assert.Equal("Matilda: My brother. Terrian. He's probably the powerful mage you're looking for.", lines[5]);
@@ -77,6 +80,9 @@ public class StoryTests
     static List<string> Tower(Game game)
     {
         AreaTests.JoinChaseAndCourtney(game);
+        // The cutscenes turned about y: their characters take that turn.
+        GameObject.Find("Tower Door").transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        Engine.All.First(g => g.name == "Cutscene4").transform.rotation = Quaternion.Euler(0f, 180f, 0f);
         game.Do("enter Tundras Tower", "wait 3.2", "enter Tower Door");
         Assert.False(Game.Get<AudioSource>("Tundras Tower").isPlaying);
         Assert.True(Game.Get<AudioSource>("Tower Door").isPlaying);
@@ -85,7 +91,8 @@ public class StoryTests
         bool matildaWalked = false;
         var lines = Lines(game, () => Manage.battle, text =>
         {
-            if (text.EndsWith("Brother! Stop!")) matildaWalked = game.Do("wait 1") == "" && Game.Get<Rigidbody2D>("Matilda").velocity == new Vector2(0f, 50f);
+            if (text.EndsWith("Brother! Stop!")) matildaWalked = game.Do("wait 1") == "" && Game.Get<Rigidbody2D>("Matilda").velocity == new Vector2(0f, 50f)
+                && Game.Get<Transform>("Matilda").rotation.ToString() == Quaternion.Euler(0f, 180f, 0f).ToString();
         });
         Assert.True(matildaWalked);
         game.Do("wait 1");
@@ -135,6 +142,7 @@ public class StoryTests
         // Down the tower's steps to Brendan (2 s at 25), off to the right (5 s at 50) and 200 back, 400 up the cliff.
         Assert.InRange(Game.Get<Transform>("Terrian").position.x, 5049f, 5051f);
         Assert.InRange(Game.Get<Transform>("Terrian").position.y, 748f, 751f);
+        Assert.Equal(Quaternion.Euler(0f, 180f, 0f).ToString(), Game.Get<Transform>("Terrian").rotation.ToString());
         Assert.All(new[] { "Chase", "Courtney", "Matilda" }, m => Assert.False(Game.Get<SpriteRenderer>(m).enabled));
 
         game.Do("enter Bloody Leaves");
@@ -150,6 +158,7 @@ public class StoryTests
         var game = new Game(2);
         game.Do("enter Cliff", "wait 2");
         Assert.Null(Game.Box);
+        GameObject.Find("Cliff").transform.rotation = Quaternion.Euler(0f, 180f, 0f);
         AfterTheBoss(game);
         game.Do("wait 1", "enter Cliff");
         bool fell = false, splashed = false;
@@ -169,6 +178,7 @@ public class StoryTests
         Assert.True(fell && splashed);
         Assert.Equal("House", Manage.area);
         Assert.Equal(new Vector3(7433.9f, 512.6f, 0f), Game.Get<Transform>("Brendan").position);
+        Assert.Equal(Quaternion.Euler(0f, 180f, 90f).ToString(), Game.Get<Transform>("Matilda").rotation.ToString());
         game.Do("wait 3");
         Assert.True(Manage.cutscene5);
         Assert.Contains("Game Clear Text: <size=200%>Game Clear!", game.Do("show"));

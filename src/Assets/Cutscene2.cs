@@ -46,8 +46,8 @@ public class Cutscene2 : MonoBehaviour
         //Start cutscene.
         if (trigger && !start)
         {
-            transform.rotation = Quaternion.Euler(transform.rotation.x, transform.rotation.y, 0f);
-            gameObject.transform.GetChild(0).transform.rotation = Quaternion.Euler(transform.rotation.x, transform.rotation.y, 0f);
+            transform.rotation = Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, 0f);
+            gameObject.transform.GetChild(0).transform.rotation = Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, 0f);
             gameObject.transform.GetChild(0).transform.position = transform.position + new Vector3(10.4f, 38.5f, 0f);
             gameObject.transform.GetChild(0).gameObject.SetActive(false);
             start = true;

@@ -390,7 +390,7 @@ public class Cutscene3 : MonoBehaviour
 
         //Matilda move to player.
         chars[2].GetComponent<SpriteRenderer>().enabled = true;
-        chars[2].transform.rotation = Quaternion.Euler(transform.rotation.x, transform.rotation.y, 0f);
+        chars[2].transform.rotation = Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, 0f);
         chars[2].transform.position = player.transform.position + new Vector3(-80f, -90f, 0f);
         chars[2].GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.None;
         chars[2].GetComponent<Rigidbody2D>().velocity = new Vector2(0f, 50f);

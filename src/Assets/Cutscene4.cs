@@ -46,7 +46,7 @@ public class Cutscene4 : MonoBehaviour
         }
 
         terrian = GameObject.FindGameObjectWithTag("Terrian");
-        terrian.transform.rotation = Quaternion.Euler(transform.rotation.x, transform.rotation.y, -90);
+        terrian.transform.rotation = Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, -90);
 
         chaseAnim = chars[0].GetComponent<Animator>();
         courtneyAnim = chars[1].GetComponent<Animator>();
@@ -91,7 +91,7 @@ public class Cutscene4 : MonoBehaviour
 
         
 
-        terrian.transform.rotation = Quaternion.Euler(transform.rotation.x, transform.rotation.y, 0);
+        terrian.transform.rotation = Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, 0);
         yield return new WaitForSecondsRealtime(2f);
 
         terrian.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.None;

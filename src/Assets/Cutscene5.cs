@@ -279,7 +279,7 @@ public class Cutscene5 : MonoBehaviour
         chars[2].transform.position = new Vector3(7433.5f, 470.3f, 0f);
         matildaAnim.SetInteger("dirX", 0);
         matildaAnim.SetInteger("dirY", -1);
-        chars[2].transform.rotation = Quaternion.Euler(transform.rotation.x, transform.rotation.y, 90);
+        chars[2].transform.rotation = Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, 90);
 
         waiting = 12;
 

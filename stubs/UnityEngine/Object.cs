@@ -175,6 +175,7 @@ namespace UnityEngine
             get => parentT is null ? localRotation : parentT.rotation * localRotation;
             set => localRotation = parentT is null ? value : new Quaternion(-parentT.rotation.x, -parentT.rotation.y, -parentT.rotation.z, parentT.rotation.w) * value;
         }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public override string Describe() => "position " + position + (localRotation.w != 1f ? " rotation " + localRotation : "");
     }
 

@@ -50,6 +50,18 @@ namespace UnityEngine
             }
             return Axis(ey, 0, 1, 0) * Axis(ex, 1, 0, 0) * Axis(ez, 0, 0, 1);
         }
+        // The angles in degrees (0 to 360) that Euler turns back into this rotation.
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                float Deg(double rad) => (float)((rad * 180.0 / Math.PI % 360.0 + 360.0) % 360.0);
+                return new Vector3(
+                    Deg(Math.Asin(Math.Clamp(2.0 * (w * x - y * z), -1.0, 1.0))),
+                    Deg(Math.Atan2(2.0 * (x * z + w * y), 1.0 - 2.0 * (x * x + y * y))),
+                    Deg(Math.Atan2(2.0 * (x * y + w * z), 1.0 - 2.0 * (x * x + z * z))));
+            }
+        }
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
             a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
             a.w * b.y - a.x * b.z + a.y * b.w + a.z * b.x,
