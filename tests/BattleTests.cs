@@ -36,6 +36,9 @@ public class BattleTests
         Assert.Null(Manage.wind);
         game.Do("release right", "wait 12");
         Assert.Null(Manage.wind);
+        // A roll begun in the last frame of a walk is called off: Brendan stands still when it comes.
+        game.Do("hold right", "wait 0.02", "release right", "wait 1");
+        Assert.Equal(0f, Manage.random);
         game.Do("hold right");
         for (int i = 0; i < 120 && Manage.wind == null; i++) game.Do("wait 1");
         Assert.NotNull(Manage.wind);

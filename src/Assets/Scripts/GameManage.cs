@@ -256,7 +256,7 @@ public class GameManage : MonoBehaviour
         yield return new WaitForSecondsRealtime(0.01f);
         if (player.GetComponent<Movement>().body.velocity == Vector2.zero && cutscene1)
         {
-            StopCoroutine(BattleChance());
+            yield break;
         }
 
         random = Random.Range(0.1f, 7.5f);
