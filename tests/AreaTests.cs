@@ -28,6 +28,10 @@ public class AreaTests
         Assert.InRange(Music("Frostlass").volume, 0.1f, 0.45f);
         game.Do("wait 1");
         Assert.False(Music("Frostlass").isPlaying);
+
+        // Out of the Plains through Frostlass and back within the half second: the Plains' fade-out and stop are called off.
+        game.Do("enter Plains of Rhinoxis", "exit Plains of Rhinoxis", "enter Frostlass", "exit Frostlass", "enter Plains of Rhinoxis", "wait 1");
+        Assert.True(Music("Plains of Rhinoxis").isPlaying);
     }
 
     public static void JoinChaseAndCourtney(Game game)

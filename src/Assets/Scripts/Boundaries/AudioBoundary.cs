@@ -12,6 +12,7 @@ public class AudioBoundary : MonoBehaviour
 
     public GameObject dialog;
     public bool fading;
+    Coroutine fadeOut, stop;
 
     // Start is called before the first frame update
     void Start()
@@ -52,7 +53,7 @@ public class AudioBoundary : MonoBehaviour
             gameMan.GetComponent<GameManage>().area = area;
             gameMan.GetComponent<GameManage>().chance = chance;
             gameMan.GetComponent<GameManage>().preventBattle = true;
-            StopCoroutine(FadeOut(audioClip, 0.5f));
+            if (fadeOut != null) { StopCoroutine(fadeOut); StopCoroutine(stop); }
             StartCoroutine(FadeIn(audioClip, 0.5f));
             StartCoroutine(Dialog(area));
         }
@@ -62,8 +63,8 @@ public class AudioBoundary : MonoBehaviour
     {
         if (collision.tag == "Player" && area == gameMan.GetComponent<GameManage>().area)
         {
-            StartCoroutine(FadeOut(audioClip, 0.5f));
-            StartCoroutine(Stop(audioClip));
+            fadeOut = StartCoroutine(FadeOut(audioClip, 0.5f));
+            stop = StartCoroutine(Stop(audioClip));
         }
     }
 
