@@ -12,6 +12,7 @@ public class NPC : MonoBehaviour
     private GameObject dialogText;
     private GameObject gameMan;
     private bool isTalking;
+    private Coroutine closing;
 
     // Start is called before the first frame update
     void Start()
@@ -44,6 +45,8 @@ public class NPC : MonoBehaviour
     {
         if(collision.tag == "Player")
         {
+            if (closing != null) StopCoroutine(closing);
+            bubble.GetComponent<Animator>().SetBool("close", false);
             bubble.SetActive(true);
             canSpeak = true;
         }
@@ -54,7 +57,7 @@ public class NPC : MonoBehaviour
     {
         if(collision.tag == "Player")
         {
-            StartCoroutine(Close());
+            closing = StartCoroutine(Close());
         }
     }
 

@@ -11,8 +11,8 @@ public class ChestTests
     public void AChestWithAPotionOpensPutsItInTheInventoryAndPlaysTheItemJingle()
     {
         var game = new Game(2);
-        game.Do("enter Chest 1");
-        Assert.True(Engine.All.Any("Chest 1 Bubble", g => g.activeSelf));
+        game.Do("enter Chest 1", "exit Chest 1", "wait 0.5", "enter Chest 1", "wait 1");
+        Assert.True(Engine.All.Any("Chest 1 Bubble", g => g.activeSelf && !g.GetComponent<Animator>().GetBool("close")));
         game.Do("press space", "wait 0.1");
         Assert.Equal("Chest Open", Game.Get<SpriteRenderer>("Chest 1").sprite.name);
         Assert.Equal("You found a Potion!", game.Written());

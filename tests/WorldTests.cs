@@ -73,6 +73,9 @@ public class WorldTests
         Assert.EndsWith("If anyone vacates their room, you'll be the first to know.", game.Written());
         game.Do("press space", "wait 1", "exit Innkeeper", "wait 1.1");
         Assert.False(Engine.All.Any("Innkeeper Bubble", g => g.activeSelf));
+        // Out and back in within the second: the bubble stays up, not closing.
+        game.Do("enter Innkeeper", "exit Innkeeper", "wait 0.5", "enter Innkeeper", "wait 1");
+        Assert.True(Engine.All.Any("Innkeeper Bubble", g => g.activeSelf && !g.GetComponent<Animator>().GetBool("close")));
     }
 
     [Fact]

@@ -22,6 +22,7 @@ public class ContainsItem : MonoBehaviour
     ChestOpen chestOpen;
     bool canSpeak;
     bool isTalking;
+    Coroutine closing;
     // Start is called before the first frame update
     void Start()
     {
@@ -81,6 +82,8 @@ public class ContainsItem : MonoBehaviour
     {
         if (collision.tag == ("Player"))
         {
+            if (closing != null) StopCoroutine(closing);
+            bubble.GetComponent<Animator>().SetBool("close", false);
             bubble.SetActive(true);
             canSpeak = true;
         }
@@ -90,7 +93,7 @@ public class ContainsItem : MonoBehaviour
     {
         if (collision.tag == ("Player"))
         {
-            StartCoroutine(Close());
+            closing = StartCoroutine(Close());
         }
     }
     private void OnTriggerStay2D(Collider2D collision)
